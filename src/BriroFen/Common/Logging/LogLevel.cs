@@ -1,0 +1,11 @@
+namespace BriroFen.Common.Logging
+{
+    /// <summary>
+    /// Debug adds detailed logging on top of Normal.
+    /// </summary>
+    public enum LogLevel
+    {
+        Normal,
+        Debug
+    }
+}

@@ -1,0 +1,45 @@
+using Common.Logging.Models;
+using BriroFen.Common.Logging;
+using System;
+using VideoOS.Platform;
+
+namespace Common.Logging.LogWriters
+{
+    internal class MipOrFileWriter : LogWriterBase
+    {
+        private readonly FileWriter fileWriter;
+        private readonly MipWriter mipWriter;
+        private Action<LogEntryModel> WriteLogEntry;
+
+        public MipOrFileWriter(string loggerName) : base(loggerName)
+        {
+            fileWriter = new FileWriter(loggerName, MipEnvironmentType.Default);
+            mipWriter = new MipWriter(loggerName);
+            SetWriter(logEntryModel =>
+            {
+                if (EnvironmentManager.Instance != null)
+                {
+                    SetWriter(innerLogEntryModel =>
+                    {
+                        mipWriter.Write(innerLogEntryModel);
+                    });
+                    mipWriter.Write(logEntryModel);
+                }
+                else
+                {
+                    fileWriter.Write(logEntryModel);
+                }
+            });
+        }
+
+        public override void Write(LogEntryModel logEntryModel)
+        {
+            WriteLogEntry(logEntryModel);
+        }
+
+        private void SetWriter(Action<LogEntryModel> action)
+        {
+            WriteLogEntry = action;
+        }
+    }
+}
