@@ -6,10 +6,11 @@ using VideoOS.Platform.Client;
 using VideoOS.Platform.Live;
 using VideoOS.Platform.Login;
 using VideoOS.Platform.Messaging;
-using Environment = VideoOS.Platform.SDK.Environment;
 
 namespace BriroFen.Common.Helpers
 {
+    using Environment = global::VideoOS.Platform.SDK.Environment;
+
     /// <summary>
     /// Derives from MarshalByRefObject so the wrapper can be created in another AppDomain and
     /// called through a proxy.

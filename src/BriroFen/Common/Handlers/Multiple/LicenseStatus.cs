@@ -110,7 +110,7 @@ namespace BriroFen.Common.Handlers.Multiple
 
             // Joins the lines, e.g. "Name: X, Base license mode: Trial, ..." when multiLine is
             // false.
-            return String.Join(multiLine ? Environment.NewLine : separator, baseLicenseInfo);
+            return String.Join(multiLine ? System.Environment.NewLine : separator, baseLicenseInfo);
         }
 
         private List<string> GetBaseLicenseInformation()

@@ -1,4 +1,3 @@
-using BriroFen.Common.WpfControls.ViewModels;
 using System.Windows.Controls;
 
 namespace BriroFen.Common.WpfControls.Views

@@ -7,7 +7,7 @@ using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
-using VideoOS.Platform.ClientControl;
+using VideoOS.Platform.Client;
 
 namespace Common.Wpf.CustomControls.RemoteDirectoryPickerControl
 {

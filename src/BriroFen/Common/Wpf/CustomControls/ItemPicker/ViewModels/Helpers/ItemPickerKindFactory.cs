@@ -6,6 +6,7 @@ using BriroFen.Common.Wpf.CustomControls.ItemPicker.ViewModels.Items;
 using VideoOS.Platform;
 using BriroFen.Common.Wpf.CustomControls.ItemPicker.ViewModels.Items.VideoWall;
 using VideoOS.Platform.ConfigurationItems;
+using VideoOSUtil = BriroFen.Common.Helpers.VideoOSUtil;
 
 
 namespace BriroFen.Common.Wpf.CustomControls.ItemPicker.ViewModels.Helpers
