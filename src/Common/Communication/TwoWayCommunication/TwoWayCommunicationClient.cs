@@ -118,7 +118,7 @@ namespace Common.Communication.TwoWayCommunication {
             } finally {
                 // Timeouts are only detected here. A request whose reply never comes is timed out
                 // only when some later response arrives on this client.
-                ClearFinishedOrTimeoutedRequests<T>();
+                ClearFinishedOrTimeoutedRequests<TResult>();
             }
 
             return null;
