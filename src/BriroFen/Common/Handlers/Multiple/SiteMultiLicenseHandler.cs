@@ -27,9 +27,9 @@ namespace BriroFen.Common.Handlers.Multiple
         private bool isConnectionLicenseActivated;
 
         /// <summary>
-        /// The only constructor is private, so instances come from elsewhere in this class.
+        /// Loads both licenses for the plug-in and listens for license changes.
         /// </summary>
-        private SiteMultiLicenseHandler(SiteLicenceModel input)
+        public SiteMultiLicenseHandler(SiteLicenceModel input)
         {
             model = input;
             Init();
