@@ -18,7 +18,7 @@ namespace BriroFen.Common.Helpers
             var i = 1;
             do
             {
-                filename = $"{desiredFileName} ({i}).{extension}";
+                filename = Path.Combine(Path.GetDirectoryName(desiredFileName), $"{fileNameWithoutExtension} ({i}).{extension}");
                 i++;
             } while (File.Exists(filename));
 

@@ -53,7 +53,8 @@ namespace BriroFen.Common.Services.Scheduler
             }
             else
             {
-                return GetDifferenceInMinutes(From, DateTimeOfWeek.MaxValue) + GetDifferenceInMinutes(DateTimeOfWeek.MinValue, To);
+                // The + 1 is the minute from Sunday 23:59 to Monday 00:00 that joins the two parts.
+                return GetDifferenceInMinutes(From, DateTimeOfWeek.MaxValue) + 1 + GetDifferenceInMinutes(DateTimeOfWeek.MinValue, To);
             }
         }
 
