@@ -8,8 +8,6 @@ namespace VideoOS.Platform.ConfigurationItems
 {
     public interface IConfigurationItem
     {
-        string Id { get; }
-
         string Name { get; }
     }
 
