@@ -30,13 +30,13 @@ namespace VideoOS.Platform.ConfigurationItems
             Id = id;
             Name = name;
             DisplayName = name;
-            stored[GetType().Name + "/" + id.ToLowerInvariant()] = this;
+            stored[StoredKey(id)] = this;
         }
 
         /// <summary>The stored item of that id; throws when there is none.</summary>
         protected ConfigurationItemBase(string id)
         {
-            if (!stored.TryGetValue(GetType().Name + "/" + id.ToLowerInvariant(), out var item))
+            if (!stored.TryGetValue(StoredKey(id), out var item))
             {
                 throw new ArgumentException($"No {GetType().Name} with the id {id}.");
             }
@@ -54,6 +54,8 @@ namespace VideoOS.Platform.ConfigurationItems
         public string DisplayName { get; }
 
         protected F Folder<F>() where F : new() => folders.Get<F>();
+
+        private string StoredKey(string id) => GetType().Name + "/" + id.ToLowerInvariant();
     }
 
     public abstract class Folder<T>

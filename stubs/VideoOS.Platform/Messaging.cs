@@ -61,7 +61,7 @@ namespace VideoOS.Platform.Messaging
 
     public class MessageCommunication : IDisposable
     {
-        private readonly ConcurrentDictionary<object, Tuple<MessageReceiver, CommunicationIdFilter>> filters = new ConcurrentDictionary<object, Tuple<MessageReceiver, CommunicationIdFilter>>();
+        private readonly ReceiverRegistry<CommunicationIdFilter> filters = new ReceiverRegistry<CommunicationIdFilter>();
 
         internal MessageCommunication() { }
 
@@ -75,25 +75,14 @@ namespace VideoOS.Platform.Messaging
             ConnectionStateChangedEvent?.Invoke(this, EventArgs.Empty);
         }
 
-        public object RegisterCommunicationFilter(MessageReceiver receiver, CommunicationIdFilter filter)
-        {
-            var registration = new object();
-            filters[registration] = Tuple.Create(receiver, filter);
-            return registration;
-        }
+        public object RegisterCommunicationFilter(MessageReceiver receiver, CommunicationIdFilter filter) => filters.Register(receiver, filter);
 
-        public void UnRegisterCommunicationFilter(object registration)
-        {
-            if (registration != null)
-            {
-                filters.TryRemove(registration, out _);
-            }
-        }
+        public void UnRegisterCommunicationFilter(object registration) => filters.Unregister(registration);
 
         public void WaitForCommunicationFilterRegistration(CommunicationIdFilter filter, TimeSpan timeout)
         {
             var until = DateTime.Now + timeout;
-            while (!filters.Values.Any(f => f.Item2 == filter) && DateTime.Now < until)
+            while (!filters.Matching(registered => registered == filter).Any() && DateTime.Now < until)
             {
                 Thread.Sleep(10);
             }
@@ -102,9 +91,9 @@ namespace VideoOS.Platform.Messaging
         public void TransmitMessage(Message message, FQID destination, FQID relatedFQID, FQID sender)
         {
             message.ExternalMessageSourceEndPoint = sender;
-            foreach (var filter in filters.Values.Where(f => f.Item2.Id == message.MessageId).ToList())
+            foreach (var receiver in filters.Matching(filter => filter.Id == message.MessageId))
             {
-                Task.Run(() => filter.Item1(message, destination, sender));
+                Task.Run(() => receiver(message, destination, sender));
             }
         }
 

@@ -92,7 +92,7 @@ namespace VideoOS.Platform
     public class EnvironmentManager
     {
         private readonly List<string> log = new List<string>();
-        private readonly ConcurrentDictionary<object, Tuple<MessageReceiver, MessageIdFilter>> receivers = new ConcurrentDictionary<object, Tuple<MessageReceiver, MessageIdFilter>>();
+        private readonly ReceiverRegistry<MessageIdFilter> receivers = new ReceiverRegistry<MessageIdFilter>();
         private readonly Item siteItem;
 
         private EnvironmentManager()
@@ -149,28 +149,43 @@ namespace VideoOS.Platform
             return site != null && site.ObjectId == MasterSite.ObjectId ? siteItem : null;
         }
 
-        public object RegisterReceiver(MessageReceiver receiver, MessageIdFilter filter)
-        {
-            var registration = new object();
-            receivers[registration] = Tuple.Create(receiver, filter);
-            return registration;
-        }
+        public object RegisterReceiver(MessageReceiver receiver, MessageIdFilter filter) => receivers.Register(receiver, filter);
 
-        public void UnRegisterReceiver(object registration)
-        {
-            if (registration != null)
-            {
-                receivers.TryRemove(registration, out _);
-            }
-        }
+        public void UnRegisterReceiver(object registration) => receivers.Unregister(registration);
 
         /// <summary>Host side: delivers the message to every receiver whose filter names its id.</summary>
         public void SendMessage(Message message)
         {
-            foreach (var receiver in receivers.Values.Where(r => r.Item2.MessageId == message.MessageId).ToList())
+            foreach (var receiver in receivers.Matching(filter => filter.MessageId == message.MessageId))
             {
-                receiver.Item1(message, null, null);
+                receiver(message, null, null);
             }
+        }
+    }
+
+    /// <summary>Receivers kept with their filters until unregistered by the handle that registering gave.</summary>
+    internal class ReceiverRegistry<TFilter>
+    {
+        private readonly ConcurrentDictionary<object, Tuple<MessageReceiver, TFilter>> registrations = new ConcurrentDictionary<object, Tuple<MessageReceiver, TFilter>>();
+
+        public object Register(MessageReceiver receiver, TFilter filter)
+        {
+            var registration = new object();
+            registrations[registration] = Tuple.Create(receiver, filter);
+            return registration;
+        }
+
+        public void Unregister(object registration)
+        {
+            if (registration != null)
+            {
+                registrations.TryRemove(registration, out _);
+            }
+        }
+
+        public List<MessageReceiver> Matching(Func<TFilter, bool> match)
+        {
+            return registrations.Values.Where(r => match(r.Item2)).Select(r => r.Item1).ToList();
         }
     }
 
