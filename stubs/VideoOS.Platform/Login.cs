@@ -62,7 +62,7 @@ namespace VideoOS.Platform.SDK
 {
     public static class Environment
     {
-        private static readonly ConcurrentDictionary<string, ICredentials> servers = new ConcurrentDictionary<string, ICredentials>();
+        private static readonly ConcurrentDictionary<string, CredentialCache> servers = new ConcurrentDictionary<string, CredentialCache>();
         private static readonly ConcurrentDictionary<string, bool> loggedIn = new ConcurrentDictionary<string, bool>();
 
         public static void Initialize() => EnvironmentManager.Instance.EnvironmentType = EnvironmentType.Standalone;
@@ -70,8 +70,6 @@ namespace VideoOS.Platform.SDK
         public static void AddServer(bool secureOnly, Uri server, CredentialCache credentials, bool masterOnly) => servers[server.ToString()] = credentials;
 
         public static void AddServer(bool secureOnly, Item site, CredentialCache credentials, bool masterOnly) => AddServer(secureOnly, site.FQID.ServerId.Uri, credentials, masterOnly);
-
-        public static void AddServer(bool secureOnly, Uri server, NetworkCredential credential, bool masterOnly) => servers[server.ToString()] = credential;
 
         public static void Login(Uri server, bool masterOnly)
         {
@@ -85,9 +83,8 @@ namespace VideoOS.Platform.SDK
                 throw new WebException("The server " + server + " cannot be reached.");
             }
 
-            var cache = credentials as CredentialCache;
-            var basic = cache?.GetCredential(server, "Basic");
-            var credential = basic ?? cache?.GetCredential(server, "Negotiate") ?? credentials as NetworkCredential;
+            var basic = credentials.GetCredential(server, "Basic");
+            var credential = basic ?? credentials.GetCredential(server, "Negotiate");
             LoginSettingsCache.AddLoginSettings(new LoginSettings(server, credential, Guid.Empty, server.Host) { IsBasicUser = basic != null });
             loggedIn[server.ToString()] = true;
         }

@@ -66,11 +66,13 @@ namespace BriroFen.Common.Tests
         {
             var camera = new Camera(Guid.NewGuid().ToString(), "Gate");
             var wall = new VideoWall(Guid.NewGuid().ToString(), "Wall");
+            var monitor = new Monitor(Guid.NewGuid().ToString(), "Monitor");
             var views = new ViewGroup(Guid.NewGuid().ToString(), "Views");
             views.ViewGroupFolder.Add(new ViewGroup(NewId(), "Sub"));
 
             var cameraNode = ItemPickerKindFactory.CreateItem(new KeyValuePair<Guid, ItemPickerKind>(new Guid(camera.Id), ItemPickerKind.Camera));
             var wallNode = ItemPickerKindFactory.CreateItem(new KeyValuePair<Guid, ItemPickerKind>(new Guid(wall.Id), ItemPickerKind.VideoWall));
+            var monitorNode = ItemPickerKindFactory.CreateItem(new KeyValuePair<Guid, ItemPickerKind>(new Guid(monitor.Id), ItemPickerKind.VideoWallMonitor));
             var viewsNode = ItemPickerKindFactory.CreateItem(new KeyValuePair<Guid, ItemPickerKind>(new Guid(views.Id), ItemPickerKind.ViewGroup));
             var missing = ItemPickerKindFactory.CreateItem(new KeyValuePair<Guid, ItemPickerKind>(Guid.NewGuid(), ItemPickerKind.Camera));
             var wrongKind = ItemPickerKindFactory.CreateItem(new KeyValuePair<Guid, ItemPickerKind>(new Guid(camera.Id), ItemPickerKind.Microphone));
@@ -78,6 +80,7 @@ namespace BriroFen.Common.Tests
             Assert.IsType<CameraTreeNodeViewModel>(cameraNode);
             Assert.Equal(new[] { camera.Id, "Gate" }, new[] { cameraNode.Id, cameraNode.Name });
             Assert.IsType<VideoWallTreeNodeViewModel>(wallNode);
+            Assert.Equal("Monitor", Assert.IsType<MonitorTreeNodeViewModel>(monitorNode).Name);
             Assert.Equal(new[] { "Sub" }, Names(viewsNode));
             Assert.Equal("Item Unavailable", missing.Name);
             Assert.Equal("Item Unavailable", wrongKind.Name);

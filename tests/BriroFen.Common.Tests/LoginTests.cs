@@ -59,6 +59,16 @@ namespace BriroFen.Common.Tests
         }
 
         [Fact]
+        public void StandaloneWrapperSignsABasicUserInAsBasic()
+        {
+            Assert.True(new StandaloneLoginWrapper().LoginToSite(Server, "guard07", "secret", isBasic: true));
+
+            var settings = LoginSettingsCache.GetLoginSettings(EnvironmentManager.Instance.MasterSite);
+            Assert.True(settings.IsBasicUser);
+            Assert.Equal("guard07", settings.NetworkCredential.UserName);
+        }
+
+        [Fact]
         public void ConnectAndVerifyConnection()
         {
             var login = new global::Common.Helpers.Login();

@@ -81,12 +81,22 @@ namespace BriroFen.Common.Tests
         private class CountingExecution : ScheduledExecutionBase
         {
             public int Executions;
+            public int Milliseconds;
+            public int Schedules;
 
             public CountingExecution() : base(TimeSpan.Zero) { }
 
-            protected override void Execute() => Interlocked.Increment(ref Executions);
+            protected override void Execute()
+            {
+                Interlocked.Increment(ref Executions);
+                Thread.Sleep(Milliseconds);
+            }
 
-            protected override TimeSpan CalculateNextExecutionTime() => TimeSpan.FromMilliseconds(50);
+            protected override TimeSpan CalculateNextExecutionTime()
+            {
+                Interlocked.Increment(ref Schedules);
+                return TimeSpan.FromMilliseconds(50);
+            }
         }
 
         [Fact]
@@ -101,6 +111,22 @@ namespace BriroFen.Common.Tests
             Thread.Sleep(300);
 
             Assert.InRange(execution.Executions, afterDispose, afterDispose + 1);
+        }
+
+        [Fact]
+        public void DisposeDuringExecuteStopsTheRuns()
+        {
+            // The test host swallows exceptions on pool threads, so the worker's going round again
+            // after Dispose, where it failed, is seen by the next schedule it asks for.
+            var execution = new CountingExecution { Milliseconds = 700 };
+            execution.Start();
+            Assert.True(Wait.Until(() => execution.Executions == 1));
+            var schedules = execution.Schedules;
+
+            execution.Dispose();
+            Thread.Sleep(1000);
+
+            Assert.Equal(new[] { 1, schedules }, new[] { execution.Executions, execution.Schedules });
         }
     }
 }

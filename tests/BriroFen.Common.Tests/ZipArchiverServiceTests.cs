@@ -16,14 +16,18 @@ namespace BriroFen.Common.Tests
         }
 
         [Fact]
-        public void CreateThenExtractGivesBackTheFiles()
+        public void CreateThenExtractGivesBackTheFilesAndFolders()
         {
             var source = Source();
+            File.WriteAllText(Path.Combine(Directory.CreateDirectory(Path.Combine(source, "cams")).FullName, "door.txt"), "door");
+            Directory.CreateDirectory(Path.Combine(source, "empty"));
 
             Assert.True(ZipArchiverService.CreateZipFile(source, Path.Combine(Root, "archive")));
             Assert.True(ZipArchiverService.ExtractZip(Path.Combine(Root, "archive.zip"), Path.Combine(Root, "out")));
 
             Assert.Equal("alpha", File.ReadAllText(Path.Combine(Root, "out", "a.txt")));
+            Assert.Equal("door", File.ReadAllText(Path.Combine(Root, "out", "cams", "door.txt")));
+            Assert.True(Directory.Exists(Path.Combine(Root, "out", "empty")));
         }
 
         [Fact]

@@ -55,9 +55,9 @@ namespace BriroFen.Common.Helpers
                 CredentialCache credentialCache = new CredentialCache();
                 credentialCache.Add(server, authType, networkCredential);
 
-                // The server must be registered with its credential before Login, which looks it
-                // up by URI.
-                Environment.AddServer(secureOnly, server, networkCredential, masterOnly);
+                // The server must be registered with its credential cache before Login, which looks
+                // it up by URI and signs in under the cache's scheme.
+                Environment.AddServer(secureOnly, server, credentialCache, masterOnly);
                 Environment.Login(server, masterOnly);
 
                 returnResult = true;

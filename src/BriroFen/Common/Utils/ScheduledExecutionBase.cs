@@ -28,31 +28,33 @@ namespace BriroFen.Common.Utils
 
             running = true;
 
-            _ = ThreadPool.QueueUserWorkItem(Worker);
+            _ = ThreadPool.QueueUserWorkItem(Worker, cancellationTokenSource.Token);
         }
 
         /// <summary>
         /// Waiter clears running when the delay is cancelled, so a cancelled wait ends the loop
-        /// without calling Execute.
+        /// without calling Execute. The token is taken once, so Dispose, which cancels it and drops
+        /// its source, ends the loop at any moment without waiting again.
         /// </summary>
-        private async void Worker(object ignored)
+        private async void Worker(object state)
         {
-            while (running)
+            var token = (CancellationToken)state;
+            while (running && !token.IsCancellationRequested)
             {
-                await Waiter();
+                await Waiter(token);
 
-                if (!cancellationTokenSource.IsCancellationRequested)
+                if (!token.IsCancellationRequested)
                     Execute();
             }
         }
 
-        private async Task Waiter()
+        private async Task Waiter(CancellationToken token)
         {
             try
             {
                 // The delay comes from the virtual CalculateNextExecutionTime, so a subclass can
                 // change the schedule.
-                await Task.Delay(CalculateNextExecutionTime(), cancellationTokenSource.Token);
+                await Task.Delay(CalculateNextExecutionTime(), token);
 
                 // Does not return before the clock has reached the set time, even if the delay
                 // ended a little early.

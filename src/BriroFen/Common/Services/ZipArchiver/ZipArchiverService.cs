@@ -32,9 +32,14 @@ namespace BriroFen.Common.Services.ZipArchiver
                     {
                         var destinationPath = Path.GetFullPath(Path.Combine(outFolder, entry.FullName));
                         // Entries whose path resolves outside outFolder, for example through "..",
-                        // are skipped without logging.
+                        // are skipped without logging. A folder entry, whose name is empty, only
+                        // creates its folder.
                         if (destinationPath.StartsWith(Path.GetFullPath(outFolder), StringComparison.OrdinalIgnoreCase))
-                            entry.ExtractToFile(destinationPath, true);
+                        {
+                            _ = Directory.CreateDirectory(Path.GetDirectoryName(destinationPath));
+                            if (entry.Name.Length > 0)
+                                entry.ExtractToFile(destinationPath, true);
+                        }
                     }
             }
             catch (Exception e)

@@ -3,6 +3,7 @@ using BriroFen.Common.Helpers;
 using BriroFen.Common.Wpf.MVVMHelpers.Commands;
 using System;
 using System.ServiceProcess;
+using System.Threading;
 using System.Windows.Input;
 
 namespace BriroFen.Common.Wpf.CustomControls.WpfNotifyIconControl
@@ -15,6 +16,9 @@ namespace BriroFen.Common.Wpf.CustomControls.WpfNotifyIconControl
     {
         private readonly ServiceController serviceController;
         private readonly WindowsServicesStatusChangedEventListener statusListener;
+        // The creating thread's context (the tray icon's dispatcher), so ServiceStateChanged reaches
+        // its handler there and not on the WMI watcher's thread.
+        private readonly SynchronizationContext creatorContext = SynchronizationContext.Current ?? new SynchronizationContext();
         private bool disposed;
 
         public event EventHandler<ServiceControllerStatus> ServiceStateChanged;
@@ -29,8 +33,10 @@ namespace BriroFen.Common.Wpf.CustomControls.WpfNotifyIconControl
             StopCommand = new RelayCommand(() => serviceController.Stop());
             RestartCommand = new RelayCommand(async () =>
             {
+                // The wait is set up before Stop, so a service that stops at once is not missed.
+                var stopped = WindowsServicesStatusChangedEventListener.WaitForServiceToStop(serviceName);
                 serviceController.Stop();
-                await WindowsServicesStatusChangedEventListener.WaitForServiceToStop(serviceName);
+                await stopped;
                 serviceController.Start();
             });
         }
@@ -55,7 +61,8 @@ namespace BriroFen.Common.Wpf.CustomControls.WpfNotifyIconControl
         private void StatusListener_StatusChanged(object sender, EventArgs e)
         {
             serviceController.Refresh();
-            ServiceStateChanged?.Invoke(this, serviceController.Status);
+            var status = serviceController.Status;
+            creatorContext.Post(_ => ServiceStateChanged?.Invoke(this, status), null);
         }
 
         protected override void Dispose(bool disposing)

@@ -21,6 +21,11 @@ namespace BriroFen.Common.Wpf.CustomControls.ItemPicker.ViewModels.Items
             }
         }
 
+        /// <summary>
+        /// The monitor as a leaf, as ItemPickerKindFactory rebuilds a stored monitor.
+        /// </summary>
+        public MonitorTreeNodeViewModel(Monitor monitor) : this(monitor, false) { }
+
         public override bool IsGroup { get { return false; } }
 
         public override string IconName { get { return "monitor.ico"; } }
