@@ -15,6 +15,8 @@ namespace VideoOS.Platform.License
         public bool ItemTrial { get; set; }
 
         public DateTime ItemTrialEnd { get; set; }
+
+        internal LicenseItem Clone() => (LicenseItem)MemberwiseClone();
     }
 
     public class LicenseInformation
@@ -42,23 +44,36 @@ namespace VideoOS.Platform.License
         public LicenseInformation Clone()
         {
             var clone = (LicenseInformation)MemberwiseClone();
-            clone.ItemIdentifications = new Collection<LicenseItem>(ItemIdentifications.Select(i => new LicenseItem { Id = i.Id, Name = i.Name, ItemTrial = i.ItemTrial, ItemTrialEnd = i.ItemTrialEnd }).ToList());
+            clone.ItemIdentifications = new Collection<LicenseItem>(ItemIdentifications.Select(i => i.Clone()).ToList());
             return clone;
         }
 
         public LicenseItem GetConfiguredLicenseItem(string id) => ItemIdentifications.FirstOrDefault(i => i.Id == id);
 
+        /// <summary>The host keeps a copy of the item in its saved licence of the same plug-in and type.</summary>
         public void RegisterConfiguredLicenseItem(LicenseItem item)
         {
             UnRegisterConfiguredLicenseItem(item);
             ItemIdentifications.Add(item);
+            EnvironmentManager.Instance.LicenseManager.ReservedLicenseManager.Saved(PluginId, LicenseType)?.ItemIdentifications.Add(item.Clone());
         }
 
+        /// <summary>The host drops the item from its saved licence of the same plug-in and type too.</summary>
         public void UnRegisterConfiguredLicenseItem(LicenseItem item)
         {
-            foreach (var registered in ItemIdentifications.Where(i => i.Id == item.Id).ToList())
+            Remove(ItemIdentifications, item.Id);
+            var saved = EnvironmentManager.Instance.LicenseManager.ReservedLicenseManager.Saved(PluginId, LicenseType);
+            if (saved != null)
             {
-                ItemIdentifications.Remove(registered);
+                Remove(saved.ItemIdentifications, item.Id);
+            }
+        }
+
+        private static void Remove(Collection<LicenseItem> items, string id)
+        {
+            foreach (var registered in items.Where(i => i.Id == id).ToList())
+            {
+                items.Remove(registered);
             }
         }
     }
@@ -75,14 +90,19 @@ namespace VideoOS.Platform.License
     {
         private readonly ConcurrentDictionary<string, LicenseInformation> saved = new ConcurrentDictionary<string, LicenseInformation>();
 
-        public LicenseInformation GetLicenseInformation(Guid pluginId, string licenseId)
-        {
-            return saved.TryGetValue(pluginId + "/" + licenseId, out var information) ? information.Clone() : null;
-        }
+        public LicenseInformation GetLicenseInformation(Guid pluginId, string licenseId) => Saved(pluginId, licenseId)?.Clone();
 
         public void SaveLicenseInformation(LicenseInformation licenseInformation)
         {
-            saved[licenseInformation.PluginId + "/" + licenseInformation.LicenseType] = licenseInformation.Clone();
+            saved[Key(licenseInformation.PluginId, licenseInformation.LicenseType)] = licenseInformation.Clone();
         }
+
+        /// <summary>The host's own saved licence of the plug-in and type, or null; it is never handed out.</summary>
+        internal LicenseInformation Saved(Guid pluginId, string licenseType)
+        {
+            return saved.TryGetValue(Key(pluginId, licenseType), out var information) ? information : null;
+        }
+
+        private static string Key(Guid pluginId, string licenseType) => pluginId + "/" + licenseType;
     }
 }

@@ -80,6 +80,22 @@ namespace BriroFen.Common.Tests
         }
 
         [Fact]
+        public void RegisteredItemsOutliveALicenceChange()
+        {
+            var handler = Create();
+            handler.RegisterConnectionLicenseItem("cam-dock", "Dock");
+            handler.RegisterConnectionLicenseItem("cam-pier", "Pier");
+            var trialEnd = handler.GetLicenseInformations()[1].ItemIdentifications.Single().ItemTrialEnd;
+
+            EnvironmentManager.Instance.SendMessage(new VideoOS.Platform.Messaging.Message(VideoOS.Platform.Messaging.MessageId.System.LicenseChangedIndication));
+
+            Assert.True(handler.IsItemRegistered("cam-dock") && handler.IsItemRegistered("cam-pier"));
+            Assert.False(handler.IsItemTrial("cam-dock"));
+            Assert.Equal(trialEnd, handler.GetLicenseInformations()[1].ItemIdentifications.Single(item => item.Id == "cam-pier").ItemTrialEnd);
+            handler.Close();
+        }
+
+        [Fact]
         public void UnregisteringRemovesItemsAndKeepsNonTrialOnesPending()
         {
             var reserved = EnvironmentManager.Instance.LicenseManager.ReservedLicenseManager;
