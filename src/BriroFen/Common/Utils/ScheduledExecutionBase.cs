@@ -32,14 +32,13 @@ namespace BriroFen.Common.Utils
         }
 
         /// <summary>
-        /// Waiter clears running when the delay is cancelled, so a cancelled wait ends the loop
-        /// without calling Execute. The token is taken once, so Dispose, which cancels it and drops
-        /// its source, ends the loop at any moment without waiting again.
+        /// The token is taken once, so Dispose, which cancels it and drops its source, ends the loop
+        /// at any moment without calling Execute or waiting again.
         /// </summary>
         private async void Worker(object state)
         {
             var token = (CancellationToken)state;
-            while (running && !token.IsCancellationRequested)
+            while (!token.IsCancellationRequested)
             {
                 await Waiter(token);
 
