@@ -95,7 +95,7 @@ namespace Common.Helpers
             }
             catch (System.Exception ex)
             {
-                VideoOS.Platform.EnvironmentManager.Instance.Log(true, nameof(Connect), ex.Message);
+                VideoOS.Platform.EnvironmentManager.Instance.Log(true, nameof(VerifyConnection), ex.Message);
             }
             finally
             {

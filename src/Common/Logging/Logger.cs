@@ -25,6 +25,8 @@ namespace Common.Logging
         {
             lock (padlock)
             {
+                // The logger it replaces is disposed, which ends its worker once its queue is written.
+                (configuredImplementation as IDisposable)?.Dispose();
                 configuredImplementation = LoggerFactory.GetLogger(integrationName, loggerType, environmentType);
             }
         }

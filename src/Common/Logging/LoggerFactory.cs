@@ -24,7 +24,7 @@ namespace Common.Logging
                     logWriter = new FileWriter(integrationName, environmentType);
                     break;
                 case LoggerType.MIPOrFile:
-                    logWriter = new MipOrFileWriter(integrationName);
+                    logWriter = new MipOrFileWriter(integrationName, environmentType);
                     break;
             }
             return logWriter;

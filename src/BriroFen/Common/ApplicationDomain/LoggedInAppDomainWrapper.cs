@@ -5,9 +5,10 @@ using VideoOS.Platform;
 namespace BriroFen.Common.ApplicationDomain
 {
     /// <summary>
-    /// Creates an isolated domain and logs in there to the master site's host over http.
+    /// Creates an isolated domain and logs in there to the master site's host over http. Dispose
+    /// unloads the domain.
     /// </summary>
-    public class LoggedInAppDomainWrapper
+    public class LoggedInAppDomainWrapper : IDisposable
     {
         private AppDomainWrapper appDomainWrapper;
 
@@ -19,6 +20,11 @@ namespace BriroFen.Common.ApplicationDomain
         public T CreateInstance<T>()
         {
             return appDomainWrapper.CreateInstance<T>();
+        }
+
+        public void Dispose()
+        {
+            appDomainWrapper?.Dispose();
         }
 
         private void Init(LoggedInAppDomainModel input)

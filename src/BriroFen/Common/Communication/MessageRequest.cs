@@ -40,7 +40,7 @@ namespace BriroFen.Common.Communication
         /// </summary>
         private void Timer_Tick(object sender, EventArgs e)
         {
-            timerCallback.Invoke(this);
+            timerCallback?.Invoke(this);
         }
 
         public void Dispose()
@@ -59,7 +59,7 @@ namespace BriroFen.Common.Communication
                 if (disposing)
                 {
                     // Clearing the callback first means a tick already in flight after this point
-                    // would find it null.
+                    // finds it null and does nothing.
                     timerCallback = null;
 
                     if (Timer != null)

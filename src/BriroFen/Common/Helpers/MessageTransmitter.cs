@@ -30,7 +30,8 @@ namespace BriroFen.Common.Helpers
         {
             // Queued first, so a message sent while disconnected is kept and sent after a later
             // connection change.
-            queuedMessages.Enqueue(message);
+            lock (queuedMessages)
+                queuedMessages.Enqueue(message);
             TransmitMessages();
         }
 
@@ -43,6 +44,7 @@ namespace BriroFen.Common.Helpers
         {
             foreach (var messageCommunicationFilter in messageCommunicationFilters)
                 messageCommunication.UnRegisterCommunicationFilter(messageCommunicationFilter);
+            messageCommunicationFilters.Clear();
         }
 
 
@@ -67,11 +69,12 @@ namespace BriroFen.Common.Helpers
             // This runs on every state change. While disconnected, the queue is left as it is.
             if (messageCommunication.IsConnected)
             {
-                while (queuedMessages.Count > 0)
-                {
-                    Message message = queuedMessages.Dequeue();
-                    messageCommunication.TransmitMessage(message, null, null, null);
-                }
+                lock (queuedMessages)
+                    while (queuedMessages.Count > 0)
+                    {
+                        Message message = queuedMessages.Dequeue();
+                        messageCommunication.TransmitMessage(message, null, null, null);
+                    }
             }
         }
 

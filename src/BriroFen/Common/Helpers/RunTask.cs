@@ -11,12 +11,15 @@ namespace BriroFen.Common.Helpers
     public class RunTask : IDisposable
     {
         CancellationTokenSource cancellationTokenSource;
+        // Kept apart from its source, which Dispose drops while a run may still read the token.
+        CancellationToken cancellationToken;
         Task currentTask;
         bool disposed;
 
         public RunTask()
         {
             cancellationTokenSource = new CancellationTokenSource();
+            cancellationToken = cancellationTokenSource.Token;
         }
 
         public RunTask(Action cancelAction): this()
@@ -32,12 +35,12 @@ namespace BriroFen.Common.Helpers
             currentTask = Task.Run(() =>
             {
                 runAction();
-                if (cancellationTokenSource.Token.IsCancellationRequested)
+                if (cancellationToken.IsCancellationRequested)
                 {
-                    cancellationTokenSource.Token.ThrowIfCancellationRequested();
+                    cancellationToken.ThrowIfCancellationRequested();
                 }
 
-            }, cancellationTokenSource.Token);
+            }, cancellationToken);
            
 
         }
@@ -47,12 +50,12 @@ namespace BriroFen.Common.Helpers
             currentTask = Task.Run(() =>
             {
                 runAction();
-                if (cancellationTokenSource.Token.IsCancellationRequested)
+                if (cancellationToken.IsCancellationRequested)
                 {
-                    cancellationTokenSource.Token.ThrowIfCancellationRequested();
+                    cancellationToken.ThrowIfCancellationRequested();
                 }
 
-            }, cancellationTokenSource.Token);
+            }, cancellationToken);
 
 
            // Rethrows runAction's exception, or a TaskCanceledException when the run was
@@ -66,9 +69,9 @@ namespace BriroFen.Common.Helpers
         /// </summary>
         public void CancelationCheck()
         {
-            if (cancellationTokenSource.Token.IsCancellationRequested)
+            if (cancellationToken.IsCancellationRequested)
             {
-                cancellationTokenSource.Token.ThrowIfCancellationRequested();
+                cancellationToken.ThrowIfCancellationRequested();
             }
         }
 

@@ -78,12 +78,14 @@ namespace BriroFen.Common.Helpers
         /// </summary>
         private static async Task WaitForEvent(EventQuery eventQuery)
         {
-            ManagementEventWatcher mgEvent = new ManagementEventWatcher(eventQuery);
-            mgEvent.Options.Timeout = TimeSpan.FromSeconds(30);
+            using (ManagementEventWatcher mgEvent = new ManagementEventWatcher(eventQuery))
+            {
+                mgEvent.Options.Timeout = TimeSpan.FromSeconds(30);
 
-            await Task.Run(() => mgEvent.WaitForNextEvent());
+                await Task.Run(() => mgEvent.WaitForNextEvent());
 
-            mgEvent.Stop();
+                mgEvent.Stop();
+            }
         }
 
         /// <summary>
@@ -100,6 +102,7 @@ namespace BriroFen.Common.Helpers
                 {
                     this.managementEventWatcher.EventArrived -= ManagementEventWatcher_EventArrived;
                     this.managementEventWatcher.Stop();
+                    this.managementEventWatcher.Dispose();
                 }
             }
 

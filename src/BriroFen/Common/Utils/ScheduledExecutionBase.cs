@@ -24,7 +24,10 @@ namespace BriroFen.Common.Utils
         public virtual void Start()
         {
             if (running)
+            {
                 cancellationTokenSource.Cancel();
+                cancellationTokenSource = new CancellationTokenSource();
+            }
 
             running = true;
 
@@ -42,8 +45,15 @@ namespace BriroFen.Common.Utils
             {
                 await Waiter(token);
 
-                if (!token.IsCancellationRequested)
-                    Execute();
+                try
+                {
+                    if (!token.IsCancellationRequested)
+                        Execute();
+                }
+                catch (Exception e)
+                {
+                    Logger.LogException(e);
+                }
             }
         }
 

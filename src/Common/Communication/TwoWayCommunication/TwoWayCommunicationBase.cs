@@ -167,7 +167,9 @@ namespace Common.Communication.TwoWayCommunication {
                 }
 
                 MessageCommunicationManager.Start(serverId);
-                // On reconnection this event triggers ReinitializeHandlers. Dispose detaches it.
+                // On reconnection this event triggers ReinitializeHandlers. Dispose detaches it. It
+                // is detached first, so a later attempt while disconnected attaches it only once.
+                CommunicationService.ConnectionStateChangedEvent -= CommunicationService_ConnectionStateChangedEvent;
                 CommunicationService.ConnectionStateChangedEvent += CommunicationService_ConnectionStateChangedEvent;
                 
                 // Wait at most the configured timeout

@@ -71,7 +71,8 @@ namespace Common.Communication.TwoWayCommunication {
                     }
 
                     // Tokens are kept for Dispose, which unregisters each filter.
-                    tokens.Add(token);
+                    lock (tokens)
+                        tokens.Add(token);
 
                     // register the channel
                     responseChannels.Add(requestFilter, newChannelId);

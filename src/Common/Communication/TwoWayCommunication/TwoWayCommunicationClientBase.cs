@@ -79,7 +79,8 @@ namespace Common.Communication.TwoWayCommunication
                 return string.Empty;
             }
             // Tokens are kept so Dispose can unregister every receiver this client created.
-            tokens.Add(token);
+            lock (tokens)
+                tokens.Add(token);
 
             responseChannels.Add(requestFilter, newChannelId);
             return newChannelId;

@@ -64,9 +64,10 @@ namespace Common.Communication.TwoWayCommunication
                 lock (registeredHandlers)
                 {
                     // TryAdd leaves an existing entry in place, so a second registration for the
-                    // same filter does not replace the first handler, though its receiver was
-                    // still registered.
-                    registeredHandlers.TryAdd(requestFilter, new ResponseHandler<object, TResult>(token, handler, receiverToken));
+                    // same filter does not replace the first handler, and its receiver is
+                    // unregistered again.
+                    if (!registeredHandlers.TryAdd(requestFilter, new ResponseHandler<object, TResult>(token, handler, receiverToken)))
+                        UnRegister(token);
                 }
             }   catch (Exception e) {Logger.LogException(e); }
             
@@ -86,7 +87,8 @@ namespace Common.Communication.TwoWayCommunication
                 var token = await RegisterAsync(receiverToken, requestFilter, false);
                 lock (registeredHandlers)
                 {
-                    registeredHandlers.TryAdd(requestFilter, new ResponseHandler<T, TResult>(token, handler, receiverToken));
+                    if (!registeredHandlers.TryAdd(requestFilter, new ResponseHandler<T, TResult>(token, handler, receiverToken)))
+                        UnRegister(token);
                 }
             }   catch (Exception e) {Logger.LogException(e); }
             
@@ -106,7 +108,8 @@ namespace Common.Communication.TwoWayCommunication
                 var token = await RegisterAsync(receiverToken, requestFilter, false);
                 lock (registeredHandlers)
                 {
-                    registeredHandlers.TryAdd(requestFilter, new ResponseHandler<T>(token, handler, receiverToken));
+                    if (!registeredHandlers.TryAdd(requestFilter, new ResponseHandler<T>(token, handler, receiverToken)))
+                        UnRegister(token);
                 }
             }   catch (Exception e) {Logger.LogException(e); }
             
@@ -126,7 +129,8 @@ namespace Common.Communication.TwoWayCommunication
                 var token = await RegisterAsync(new MessageReceiver(RequestHandler<object>), requestFilter, false);
                 lock (registeredHandlers)
                 {
-                    registeredHandlers.TryAdd(requestFilter, new ResponseHandler<object>(token, handler, receiverToken));
+                    if (!registeredHandlers.TryAdd(requestFilter, new ResponseHandler<object>(token, handler, receiverToken)))
+                        UnRegister(token);
                 }
             }   catch (Exception e) {Logger.LogException(e);}
             
@@ -170,25 +174,21 @@ namespace Common.Communication.TwoWayCommunication
         /// <returns></returns>
         protected override Task ReinitializeHandlers()
         {
-            // Every handler is registered again with its stored receiver before the old dictionary
-            // is cleared.
+            // The old tokens are unregistered and the dictionary cleared, then every handler is
+            // registered again with its stored receiver.
             lock (registeredHandlers)
             {
-                var registeredHandlersCopy = new ConcurrentDictionary<string, IResponseHandler>();
-                foreach (var item in registeredHandlers)
+                var registeredHandlersCopy = new ConcurrentDictionary<string, IResponseHandler>(registeredHandlers);
+                StopListeningAll();
+                foreach (var item in registeredHandlersCopy)
                 {
                     // Blocks on the registration result while holding the lock.
                     var token = RegisterAsync(item.Value.MessageReceiver, item.Key, false).Result;
                     item.Value.Token = token;
-                    registeredHandlersCopy.TryAdd(item.Key, item.Value);
+                    // The same dictionary is refilled, as it is also the lock that the other
+                    // methods take.
+                    registeredHandlers.TryAdd(item.Key, item.Value);
                 }
-                // StopListeningAll unregisters the tokens in the current dictionary; these were
-                // already overwritten on the shared handler objects, so the new tokens are the
-                // ones passed to UnRegister.
-                StopListeningAll();
-                // The dictionary is rebuilt from the copy because StopListeningAll emptied the
-                // original.
-                registeredHandlers = new ConcurrentDictionary<string, IResponseHandler>(registeredHandlersCopy);
             }
 
 

@@ -22,6 +22,7 @@ namespace Common.Logging.LogWriters
         private const string fileContentDateTimeFormat = "dd-MM-yyyy HH:mm:ss";
         private readonly MipEnvironmentType environmentType;
         private object deleteOldFilesTaskLocker = new object();
+        private object writeLocker = new object();
 
         private string currentIntegrationFolderPath;
         private string currentLogFileFolderPath;
@@ -155,8 +156,12 @@ namespace Common.Logging.LogWriters
         public override void Write(LogEntryModel logEntryModel)
         {
             var now = DateTime.Now;
-            EnsureCorrectFileIsUsed(now);
-            File.AppendAllText(currentLogFilePath, LogEntryToString(logEntryModel, now));
+            // The old-file deletion task also writes its errors here.
+            lock (writeLocker)
+            {
+                EnsureCorrectFileIsUsed(now);
+                File.AppendAllText(currentLogFilePath, LogEntryToString(logEntryModel, now));
+            }
         }
 
         private void EnsureCorrectFileIsUsed(DateTime now)
@@ -193,7 +198,7 @@ namespace Common.Logging.LogWriters
                 {
                     var logDirInfo = new DirectoryInfo(currentLogFileFolderPath);
                     var logFileList = logDirInfo.GetFiles($"{IntegrationName}_{environmentType}_**.log")
-                        .Where(fi => DateTime.ParseExact(fi.Name.Split(separator: new string[] { "_" }, options: StringSplitOptions.RemoveEmptyEntries)[2].Substring(0, fileNameDateTimeFormat.Length), fileNameDateTimeFormat, System.Globalization.CultureInfo.InvariantCulture) < DateTime.Today.AddDays(value: -LoggerConfiguration.CurrentEnvironmentConfiguration.LogFilesRetentionTimeInDays)).ToList();
+                        .Where(fi => DateTime.ParseExact(fi.Name.Substring($"{IntegrationName}_{environmentType}_".Length, fileNameDateTimeFormat.Length), fileNameDateTimeFormat, System.Globalization.CultureInfo.InvariantCulture) < DateTime.Today.AddDays(value: -LoggerConfiguration.CurrentEnvironmentConfiguration.LogFilesRetentionTimeInDays)).ToList();
 
                     foreach (var file in logFileList)
                     {

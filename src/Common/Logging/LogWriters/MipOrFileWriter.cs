@@ -11,9 +11,9 @@ namespace Common.Logging.LogWriters
         private readonly MipWriter mipWriter;
         private Action<LogEntryModel> WriteLogEntry;
 
-        public MipOrFileWriter(string loggerName) : base(loggerName)
+        public MipOrFileWriter(string loggerName, MipEnvironmentType environmentType = MipEnvironmentType.Default) : base(loggerName)
         {
-            fileWriter = new FileWriter(loggerName, MipEnvironmentType.Default);
+            fileWriter = new FileWriter(loggerName, environmentType);
             mipWriter = new MipWriter(loggerName);
             SetWriter(logEntryModel =>
             {

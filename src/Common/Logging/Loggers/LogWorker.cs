@@ -12,23 +12,33 @@ namespace Common.Logging.Loggers
 
         private BlockingCollection<LogEntryModel> logEntries = new BlockingCollection<LogEntryModel>();
         private volatile bool isRunning = false;
+        private Task myLongRunningTask;
 
         public void AddLog(LogEntryModel logEntryModel)
         {
             if (!logEntries.IsAddingCompleted)
             {
-                logEntries.Add(logEntryModel);
+                try
+                {
+                    logEntries.Add(logEntryModel);
+                }
+                catch (InvalidOperationException)
+                {
+                    // Stop completed the collection after the check above.
+                }
             }
         }
 
         public void Start()
         {
             isRunning = true;
-            Task myLongRunningTask = new Task
+            myLongRunningTask = new Task
             (
                 () =>
                 {
-                    while (isRunning)
+                    // The queue is read at least once, so entries added before a Stop that comes
+                    // before this thread runs are still written.
+                    do
                     {
                         try
                         {
@@ -41,6 +51,7 @@ namespace Common.Logging.Loggers
                         {
                         }
                     }
+                    while (isRunning);
                 },
                 TaskCreationOptions.LongRunning
             );
@@ -51,6 +62,8 @@ namespace Common.Logging.Loggers
         {
             isRunning = false;
             logEntries.CompleteAdding();
+            // Waits until the entries still queued are written.
+            myLongRunningTask?.Wait();
         }
     }
 }

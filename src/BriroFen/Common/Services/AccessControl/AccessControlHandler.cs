@@ -26,6 +26,9 @@ namespace BriroFen.Common.Services.AccessControl
             MessageCommunicationManager.Start(serverId);
             messageCommunication = MessageCommunicationManager.Get(serverId);
             accessControlMessageReference = messageCommunication.RegisterCommunicationFilter(NewEvent, new CommunicationIdFilter("Server.NewEventsIndication", "Access Control System Event", null));
+            // The filter serves the static event for every instance, so it is released with the
+            // domain and not by an instance's Dispose.
+            AppDomain.CurrentDomain.DomainUnload += (sender, e) => messageCommunication?.UnRegisterCommunicationFilter(accessControlMessageReference);
         }
 
         public static event EventHandler<AccessControlEvent> OnAccessControlEventReceived;
@@ -50,8 +53,6 @@ namespace BriroFen.Common.Services.AccessControl
 
         protected override void Dispose(bool disposing)
         {
-            messageCommunication?.UnRegisterCommunicationFilter(accessControlMessageReference);
-
             base.Dispose(disposing);
         }
     }

@@ -31,6 +31,14 @@ namespace BriroFen.Common.Services.ConfigurationChanged
             // This filter matches a plain message id string instead of a MessageId constant, so
             // the text must match exactly.
             configurationChangedIndication = EnvironmentManager.Instance.RegisterReceiver(ConfigurationChangedIndication, new MessageIdFilter("Server.ConfigurationChangedIndication"));
+            // The receivers serve the static events for every instance, so they are released with
+            // the domain and not by an instance's Dispose.
+            AppDomain.CurrentDomain.DomainUnload += (sender, e) =>
+            {
+                EnvironmentManager.Instance.UnRegisterReceiver(systemConfigurationChangedIndication);
+                EnvironmentManager.Instance.UnRegisterReceiver(localConfigurationChangedIndication);
+                EnvironmentManager.Instance.UnRegisterReceiver(configurationChangedIndication);
+            };
         }
 
         private static object ConfigurationChangedIndication(Message message, FQID destination, FQID sender)
@@ -71,10 +79,6 @@ namespace BriroFen.Common.Services.ConfigurationChanged
 
         protected override void Dispose(bool disposing)
         {
-            EnvironmentManager.Instance.UnRegisterReceiver(systemConfigurationChangedIndication);
-            EnvironmentManager.Instance.UnRegisterReceiver(localConfigurationChangedIndication);
-            EnvironmentManager.Instance.UnRegisterReceiver(configurationChangedIndication);
-
             base.Dispose(disposing);
         }
     }

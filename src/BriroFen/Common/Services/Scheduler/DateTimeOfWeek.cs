@@ -54,7 +54,7 @@ namespace BriroFen.Common.Services.Scheduler
 
         public override bool Equals(object obj)
         {
-            return base.Equals(obj);
+            return Equals(obj as DateTimeOfWeek);
         }
 
         public bool Equals(DateTimeOfWeek dateTimeOfWeek)

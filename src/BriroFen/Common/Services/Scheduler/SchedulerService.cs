@@ -90,6 +90,7 @@ namespace BriroFen.Common.Services.Scheduler
         public void Stop()
         {
             timer?.Dispose();
+            timer = null;
         }
 
         private void OnTimerTicked(object state)

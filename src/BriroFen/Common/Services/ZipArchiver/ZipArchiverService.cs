@@ -73,8 +73,8 @@ namespace BriroFen.Common.Services.ZipArchiver
                 var zipFileName = FileNamingHelper.FindAvailableName(fullPath, "zip");
 
                 // When the archive goes into the directory being zipped, the file-by-file path is
-                // used.
-                if (Path.GetDirectoryName(fileName).Equals(directoryPath))
+                // used. Both folders are compared as full paths without a trailing separator.
+                if (Path.GetDirectoryName(fullPath).TrimEnd(Path.DirectorySeparatorChar).Equals(Path.GetFullPath(directoryPath).TrimEnd(Path.DirectorySeparatorChar)))
                     SafelyCreateZipFromDirectory(directoryPath, zipFileName);
                 else
                     ZipFile.CreateFromDirectory(directoryPath, zipFileName);

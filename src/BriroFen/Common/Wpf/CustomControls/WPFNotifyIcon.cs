@@ -141,6 +141,7 @@ namespace BriroFen.Common.Wpf.CustomControls
                 notifyIcon.MouseMove -= NotifyIcon_MouseMove;
 
                 notifyIcon.Visible = false;
+                notifyIcon.Icon?.Dispose();
                 notifyIcon.Icon = null;
                 notifyIcon.Dispose();
                 System.Windows.Forms.Application.DoEvents();
@@ -448,7 +449,13 @@ namespace BriroFen.Common.Wpf.CustomControls
         {
             using (Stream stream = GetIconStream(state))
             {
-                if (notifyIcon != null) notifyIcon.Icon = new System.Drawing.Icon(stream);
+                if (notifyIcon != null)
+                {
+                    // The icon it replaces holds a handle of its own, so it is released here.
+                    var oldIcon = notifyIcon.Icon;
+                    notifyIcon.Icon = new System.Drawing.Icon(stream);
+                    oldIcon?.Dispose();
+                }
             }
         }
 

@@ -108,10 +108,11 @@ namespace Common.Wpf.CustomControls.RemoteDirectoryPickerControl
 
         private void TreeViewItem_Loaded(object sender, RoutedEventArgs e)
         {
-            if (sender is TreeViewItem treeViewItem)
+            if (sender is TreeViewItem treeViewItem && treeViewItem.Items.Count == 0)
             {
-                // Every node gets one empty DirectoryModel as a placeholder, so it shows an
-                // expander before its subfolders are known. TreeViewItem_Expanded replaces it.
+                // A node with no items yet gets one empty DirectoryModel as a placeholder, so it
+                // shows an expander before its subfolders are known; a node loaded again keeps what
+                // it holds. TreeViewItem_Expanded replaces it.
                 treeViewItem.Items.Add(new DirectoryModel());
             }
         }
