@@ -29,6 +29,7 @@ namespace BriroFen.Common.Tests
             var second = new AccessControlEvent();
             System.EventHandler<AccessControlEvent> handler = (sender, e) => { lock (received) received.Add(e); };
             AccessControlHandler.OnAccessControlEventReceived += handler;
+            new AccessControlHandler().Dispose();
 
             Bus().TransmitMessage(new Message("Server.NewEventsIndication", new List<BaseEvent> { first, new BaseEvent(), second }), null, null, null);
 
@@ -45,6 +46,7 @@ namespace BriroFen.Common.Tests
             ConfigurationChangedHandler.LocalConfigurationChanged += (s, e) => raised.Add("local");
             ConfigurationChangedHandler.ConfigurationChanged += (s, e) => raised.Add("server");
             ConfigurationChangedHandler.AnyConfigurationChanged += (s, e) => raised.Add("any");
+            new ConfigurationChangedHandler().Dispose();
 
             EnvironmentManager.Instance.SendMessage(new Message(MessageId.System.SystemConfigurationChangedIndication));
             EnvironmentManager.Instance.SendMessage(new Message(MessageId.System.LocalConfigurationChangedIndication));

@@ -97,6 +97,15 @@ namespace BriroFen.Common.Tests
                 Assert.Throws<OperationCanceledException>(() => runTask.CancelationCheck());
             }
 
+            started.Reset();
+            release.Reset();
+            var disposedWhileRunning = new RunTask();
+            var disposedRun = disposedWhileRunning.RunAndGet(() => { started.Set(); release.Wait(); });
+            started.Wait();
+            disposedWhileRunning.Dispose();
+            release.Set();
+            await Assert.ThrowsAnyAsync<OperationCanceledException>(() => disposedRun);
+
             using (var failing = new RunTask())
             {
                 await Assert.ThrowsAsync<InvalidOperationException>(() => failing.RunAndGet(() => throw new InvalidOperationException()));

@@ -107,7 +107,8 @@ namespace BriroFen.Common.Tests
 
             var isolated = new AppDomainWrapper(new AppDomainModel { ApplicationName = "Test", DomainName = "Isolated", AssembliesFolder = "IsolatedPlugins" });
             var probe = isolated.CreateInstance<DomainProbe>();
-            var loggedIn = new LoggedInAppDomainWrapper(new LoggedInAppDomainModel { DomainName = "LoggedIn", UserName = "operator", Password = "secret" }).CreateInstance<DomainProbe>();
+            var loggedInDomain = new LoggedInAppDomainWrapper(new LoggedInAppDomainModel { DomainName = "LoggedIn", UserName = "operator", Password = "secret" });
+            var loggedIn = loggedInDomain.CreateInstance<DomainProbe>();
 
             Assert.StartsWith("Isolated", probe.DomainName);
             Assert.Contains("Newtonsoft.Json", probe.LoadedAssemblies);
@@ -116,6 +117,8 @@ namespace BriroFen.Common.Tests
             Assert.False(Sdk.IsLoggedIn(Server));
             isolated.Dispose();
             Assert.ThrowsAny<Exception>(() => probe.DomainName);
+            loggedInDomain.Dispose();
+            Assert.ThrowsAny<Exception>(() => loggedIn.DomainName);
             plugins.Delete(true);
         }
     }

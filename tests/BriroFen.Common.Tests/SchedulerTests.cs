@@ -37,6 +37,9 @@ namespace BriroFen.Common.Tests
                 Assert.True(Wait.Until(() => changes.Count == 1));
                 Assert.True(changes[0]);
                 Assert.True(scheduler.IsInScheduledTimeframe);
+
+                scheduler.Stop();
+                scheduler.Frequency = 2;
             }
         }
 
@@ -76,6 +79,7 @@ namespace BriroFen.Common.Tests
             Assert.True(At(DayOfTheWeek.Monday, 8, 0) == At(DayOfTheWeek.Monday, 8, 0));
             Assert.True(At(DayOfTheWeek.Monday, 8, 0) != null);
             Assert.True(At(DayOfTheWeek.Friday, 24, 60) == At(DayOfTheWeek.Friday, 0, 0));
+            Assert.Single(new System.Collections.Generic.HashSet<DateTimeOfWeek> { At(DayOfTheWeek.Monday, 8, 0), At(DayOfTheWeek.Monday, 8, 0) });
         }
 
         private class CountingExecution : ScheduledExecutionBase
@@ -83,6 +87,7 @@ namespace BriroFen.Common.Tests
             public int Executions;
             public int Milliseconds;
             public int Schedules;
+            public bool Throws;
 
             public CountingExecution() : base(TimeSpan.Zero) { }
 
@@ -90,6 +95,8 @@ namespace BriroFen.Common.Tests
             {
                 Interlocked.Increment(ref Executions);
                 Thread.Sleep(Milliseconds);
+                if (Throws)
+                    throw new InvalidOperationException();
             }
 
             protected override TimeSpan CalculateNextExecutionTime()
@@ -111,6 +118,20 @@ namespace BriroFen.Common.Tests
             Thread.Sleep(300);
 
             Assert.InRange(execution.Executions, afterDispose, afterDispose + 1);
+        }
+
+        [Fact]
+        public void ARestartedOrFailingDailyExecutionKeepsRunning()
+        {
+            using (var restarted = new CountingExecution())
+            using (var failing = new CountingExecution { Throws = true })
+            {
+                restarted.Start();
+                restarted.Start();
+                failing.Start();
+
+                Assert.True(Wait.Until(() => restarted.Executions >= 2 && failing.Executions >= 2));
+            }
         }
 
         [Fact]

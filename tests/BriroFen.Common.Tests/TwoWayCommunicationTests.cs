@@ -58,6 +58,33 @@ namespace BriroFen.Common.Tests
             Assert.Equal(ResponseStatuses.Timeout, response.Status);
         }
 
+        private class ReconnectingServer : TwoWayCommunicationServer
+        {
+            public Task Reconnected() => ReinitializeHandlers();
+        }
+
+        [Fact]
+        public async Task AfterAReconnectionEachFilterHasOneReceiver()
+        {
+            // The stand-in keeps a registration across the reconnection, so a receiver that was
+            // left behind shows as a second call of the handler.
+            var calls = 0;
+            Func<string, int> length = text => { Interlocked.Increment(ref calls); return text.Length; };
+            using (var reconnecting = new ReconnectingServer())
+            {
+                reconnecting.ListenForRequest(prefix + "again", length);
+                await reconnecting.Reconnected();
+                Assert.Equal(3, (await asyncClient.SendRequestAsync<string, int>(prefix + "again", "abc")).Data);
+
+                reconnecting.StopListening(prefix + "again");
+                reconnecting.ListenForRequest(prefix + "again", length);
+                Assert.Equal(3, (await asyncClient.SendRequestAsync<string, int>(prefix + "again", "abc")).Data);
+                Thread.Sleep(300);
+            }
+
+            Assert.Equal(2, calls);
+        }
+
         [Fact]
         public async Task StopListeningEndsAListenerAndThrowsForAnUnknownFilter()
         {
