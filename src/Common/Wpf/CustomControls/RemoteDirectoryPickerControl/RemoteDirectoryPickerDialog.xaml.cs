@@ -140,7 +140,7 @@ namespace Common.Wpf.CustomControls.RemoteDirectoryPickerControl
                     else
                     {
                         // Clearing also removes the placeholder, so a failed node stays empty and
-                        // is not requested again.
+                        // is not requested again until it is loaded again.
                         treeViewItem.Items.Clear();
                         ValidationMessage = response.ErrorMessage;
                         e.Handled = true;
