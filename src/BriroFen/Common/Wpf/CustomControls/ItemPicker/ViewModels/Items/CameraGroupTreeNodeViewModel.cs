@@ -13,9 +13,9 @@ namespace BriroFen.Common.Wpf.CustomControls.ItemPicker.ViewModels.Items
 
             // Subgroups recurse through the same constructor, so the whole nested group tree is
             // built eagerly.
-            foreach (var cameraGroup1 in cameraGroup.CameraGroupFolder.CameraGroups)
+            foreach (var subgroup in cameraGroup.CameraGroupFolder.CameraGroups)
             {
-                AddChild(new CameraGroupTreeNodeViewModel(cameraGroup1));
+                AddChild(new CameraGroupTreeNodeViewModel(subgroup));
             }
 
             foreach (var camera in cameraGroup.CameraFolder.Cameras)

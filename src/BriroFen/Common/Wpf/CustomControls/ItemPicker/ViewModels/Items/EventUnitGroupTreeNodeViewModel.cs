@@ -13,9 +13,9 @@ namespace BriroFen.Common.Wpf.CustomControls.ItemPicker.ViewModels.Items
             Id = inputEventGroup.Id;
 
             // Recursion builds the whole subgroup tree when this node is constructed.
-            foreach (var inputEventGroup1 in inputEventGroup.InputEventGroupFolder.InputEventGroups)
+            foreach (var subgroup in inputEventGroup.InputEventGroupFolder.InputEventGroups)
             {
-                AddChild(new InputEventGroupTreeNodeViewModel(inputEventGroup1));
+                AddChild(new InputEventGroupTreeNodeViewModel(subgroup));
             }
 
             foreach (var inputEvent in inputEventGroup.InputEventFolder.InputEvents)

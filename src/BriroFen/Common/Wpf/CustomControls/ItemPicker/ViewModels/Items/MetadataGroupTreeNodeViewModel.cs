@@ -12,9 +12,9 @@ namespace BriroFen.Common.Wpf.CustomControls.ItemPicker.ViewModels.Items
             Id = metadataGroup.Id;
 
             // Recursion builds the complete subgroup tree when this node is constructed.
-            foreach (var metadataGroup1 in metadataGroup.MetadataGroupFolder.MetadataGroups)
+            foreach (var subgroup in metadataGroup.MetadataGroupFolder.MetadataGroups)
             {
-                AddChild(new MetadataGroupTreeNodeViewModel(metadataGroup1));
+                AddChild(new MetadataGroupTreeNodeViewModel(subgroup));
             }
 
             foreach (var metadata in metadataGroup.MetadataFolder.Metadatas)

@@ -12,9 +12,9 @@ namespace BriroFen.Common.Wpf.CustomControls.ItemPicker.ViewModels.Items
             Id = microphoneGroup.Id;
 
             // Recursion through the same constructor builds every nested level eagerly.
-            foreach (var microphoneGroup1 in microphoneGroup.MicrophoneGroupFolder.MicrophoneGroups)
+            foreach (var subgroup in microphoneGroup.MicrophoneGroupFolder.MicrophoneGroups)
             {
-                AddChild(new MicrophoneGroupTreeNodeViewModel(microphoneGroup1));
+                AddChild(new MicrophoneGroupTreeNodeViewModel(subgroup));
             }
 
             foreach (var microphone in microphoneGroup.MicrophoneFolder.Microphones)

@@ -12,9 +12,9 @@ namespace BriroFen.Common.Wpf.CustomControls.ItemPicker.ViewModels.Items
             Id = outputGroup.Id;
             // Each subgroup builds its own subtree, so the full hierarchy exists once the root is
             // created.
-            foreach (var outputGroup1 in outputGroup.OutputGroupFolder.OutputGroups)
+            foreach (var subgroup in outputGroup.OutputGroupFolder.OutputGroups)
             {
-                AddChild(new OutputEventGroupTreeNodeViewModel(outputGroup1));
+                AddChild(new OutputEventGroupTreeNodeViewModel(subgroup));
             }
 
             foreach (var output in outputGroup.OutputFolder.Outputs)

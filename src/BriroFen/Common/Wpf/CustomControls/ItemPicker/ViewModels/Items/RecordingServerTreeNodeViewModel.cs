@@ -19,29 +19,29 @@ namespace BriroFen.Common.Wpf.CustomControls.ItemPicker.ViewModels.Items
                 AddChild(new CameraTreeNodeViewModel(camera));
             }
 
-            foreach (var microphone1 in hardware.MicrophoneFolder.Microphones)
+            foreach (var microphone in hardware.MicrophoneFolder.Microphones)
             {
-                AddChild(new MicrophoneTreeNodeViewModel(microphone1));
+                AddChild(new MicrophoneTreeNodeViewModel(microphone));
             }
 
-            foreach (var metadata1 in hardware.MetadataFolder.Metadatas)
+            foreach (var metadata in hardware.MetadataFolder.Metadatas)
             {
-                AddChild(new MetadataTreeNodeViewModel(metadata1));
+                AddChild(new MetadataTreeNodeViewModel(metadata));
             }
 
-            foreach (var inputEvent1 in hardware.InputEventFolder.InputEvents)
+            foreach (var inputEvent in hardware.InputEventFolder.InputEvents)
             {
-                AddChild(new InputEventTreeNodeViewModel(inputEvent1));
+                AddChild(new InputEventTreeNodeViewModel(inputEvent));
             }
 
-            foreach (var output1 in hardware.OutputFolder.Outputs)
+            foreach (var output in hardware.OutputFolder.Outputs)
             {
-                AddChild(new OutputEventTreeNodeViewModel(output1));
+                AddChild(new OutputEventTreeNodeViewModel(output));
             }
 
-            foreach (var speaker1 in hardware.SpeakerFolder.Speakers)
+            foreach (var speaker in hardware.SpeakerFolder.Speakers)
             {
-                AddChild(new SpeakerTreeNodeViewModel(speaker1));
+                AddChild(new SpeakerTreeNodeViewModel(speaker));
             }
         }
 
@@ -60,9 +60,9 @@ namespace BriroFen.Common.Wpf.CustomControls.ItemPicker.ViewModels.Items
         {
             Id = recordingServer.Id;
 
-            foreach (var hardware1 in recordingServer.HardwareFolder.Hardwares)
+            foreach (var hardware in recordingServer.HardwareFolder.Hardwares)
             {
-                AddChild(new HardwareGroupTreeNodeViewModel(hardware1));
+                AddChild(new HardwareGroupTreeNodeViewModel(hardware));
             }
         }
 
