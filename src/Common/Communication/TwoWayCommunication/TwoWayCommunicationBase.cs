@@ -113,7 +113,7 @@ namespace Common.Communication.TwoWayCommunication {
         protected void UnRegister(object token) {
             // When disconnected, nothing is unregistered and the token is simply dropped.
             if (IsConnected) {
-                CommunicationService.UnRegisterCommunicationFilter(token as object);
+                CommunicationService.UnRegisterCommunicationFilter(token);
             }
         }
 

@@ -61,7 +61,7 @@ namespace BriroFen.Common.Services.Scheduler
         {
             // This goes through operator ==, which calls back into this method with a null
             // argument. That inner call also ends here.
-            if (dateTimeOfWeek == (DateTimeOfWeek)null) return false;
+            if (dateTimeOfWeek == null) return false;
             if (ReferenceEquals(this, dateTimeOfWeek)) return true;
             if (GetType() != dateTimeOfWeek.GetType()) return false;
             return DayOfTheWeek == dateTimeOfWeek.DayOfTheWeek && Hour == dateTimeOfWeek.Hour && Minute == dateTimeOfWeek.Minute;

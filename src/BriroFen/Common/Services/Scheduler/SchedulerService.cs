@@ -68,7 +68,7 @@ namespace BriroFen.Common.Services.Scheduler
                 frequency = value;
                 // Frequency is in seconds: 60 gives a 60000 ms period. Change(0, …) also fires a
                 // tick at once. Values above 2147483 overflow the millisecond period.
-                _ = (timer?.Change(0, FrequencyInMilliseconds));
+                timer?.Change(0, FrequencyInMilliseconds);
             }
         }
 

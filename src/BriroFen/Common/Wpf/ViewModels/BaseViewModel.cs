@@ -29,7 +29,7 @@ namespace BriroFen.Common.Wpf.ViewModels
         {
             // Both values are boxed and compared with object.Equals. An equal value, including
             // null replacing null, changes nothing and raises nothing.
-            if (object.Equals((object)storage, (object)value))
+            if (object.Equals(storage, value))
                 return false;
 
             storage = value;
@@ -39,7 +39,7 @@ namespace BriroFen.Common.Wpf.ViewModels
 
         protected virtual bool SetProperty<T>(ref T storage, T value, Action onChanged, [CallerMemberName] string propertyName = null)
         {
-            if (object.Equals((object)storage, (object)value))
+            if (object.Equals(storage, value))
                 return false;
 
             storage = value;
@@ -53,7 +53,7 @@ namespace BriroFen.Common.Wpf.ViewModels
         protected virtual bool SetProperty<T>(ref T storage, T value, bool triggerOnUserChange,
             [CallerMemberName] string propertyName = null)
         {
-            if (object.Equals((object)storage, (object)value))
+            if (object.Equals(storage, value))
                 return false;
 
             storage = value;

@@ -49,8 +49,8 @@ namespace BriroFen.Common.Wpf.CustomControls.RemoteDirectoryPickerControl
             {
                 result.Add(new DirectoryModel()
                 {
-                    Name = directory.ToString(),
-                    FullPath = directory.ToString()
+                    Name = directory,
+                    FullPath = directory
                 });
             }
 
