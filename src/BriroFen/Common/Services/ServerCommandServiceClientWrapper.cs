@@ -77,9 +77,9 @@ namespace BriroFen.Common.Services
                 return new BasicHttpBinding
                 {
                     ReaderQuotas = { MaxStringContentLength = int.MaxValue },
-                    MaxReceivedMessageSize = 2147483647,
+                    MaxReceivedMessageSize = int.MaxValue,
                     MaxBufferSize = int.MaxValue,
-                    MaxBufferPoolSize = 2147483647,
+                    MaxBufferPoolSize = int.MaxValue,
                     HostNameComparisonMode = HostNameComparisonMode.StrongWildcard,
                     MessageEncoding = WSMessageEncoding.Text,
                     TextEncoding = Encoding.UTF8,
@@ -99,8 +99,8 @@ namespace BriroFen.Common.Services
             var binding = new WSHttpBinding();
             binding.Security.Message.ClientCredentialType = MessageCredentialType.Windows;
             binding.ReaderQuotas.MaxStringContentLength = int.MaxValue;
-            binding.MaxReceivedMessageSize = 2147483647L;
-            binding.MaxBufferPoolSize = 2147483647L;
+            binding.MaxReceivedMessageSize = int.MaxValue;
+            binding.MaxBufferPoolSize = int.MaxValue;
             // This replaces the whole quotas object with the maximum set, which already includes
             // the string length set above.
             binding.ReaderQuotas = XmlDictionaryReaderQuotas.Max;

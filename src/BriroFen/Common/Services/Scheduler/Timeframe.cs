@@ -37,7 +37,7 @@ namespace BriroFen.Common.Services.Scheduler
         {
             // DayOfWeek counts Sunday as 0. It is moved to 7 so that Sunday sorts after Saturday.
             // Seconds are dropped.
-            DateTimeOfWeek dateTimeOfWeek = new DateTimeOfWeek((DayOfTheWeek)(dateTime.DayOfWeek == 0 ? (DayOfWeek)7 : dateTime.DayOfWeek), (byte)dateTime.Hour, (byte)dateTime.Minute);
+            DateTimeOfWeek dateTimeOfWeek = new DateTimeOfWeek(dateTime.DayOfWeek == DayOfWeek.Sunday ? DayOfTheWeek.Sunday : (DayOfTheWeek)dateTime.DayOfWeek, (byte)dateTime.Hour, (byte)dateTime.Minute);
             return IsIn(dateTimeOfWeek);
         }
 

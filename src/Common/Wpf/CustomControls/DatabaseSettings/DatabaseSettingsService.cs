@@ -27,9 +27,9 @@ namespace Common.Wpf.CustomControls.DatabaseSettings
         public Func<string, bool> DatabaseCreationMethod { get; set; }
         public void Start()
         {
-            server.ListenForRequest<List<DatabaseServerModel>>("DatabaseSettingsConfiguration.GetAvailableServers", GetAvailableServers);
-            server.ListenForRequest<DatabaseServerModel, DatabaseServerModel>("DatabaseSettingsConfiguration.ConnectToSQLServer", ConnectToSQLServer);
-            server.ListenForRequest<string, bool>("DatabaseSettingsConfiguration.CreateDatabase", CreateDatabase);
+            server.ListenForRequest<List<DatabaseServerModel>>(DatabaseSettingsConfiguration.GetAvailableServers, GetAvailableServers);
+            server.ListenForRequest<DatabaseServerModel, DatabaseServerModel>(DatabaseSettingsConfiguration.ConnectToSQLServer, ConnectToSQLServer);
+            server.ListenForRequest<string, bool>(DatabaseSettingsConfiguration.CreateDatabase, CreateDatabase);
         }
         public void Stop()
         {

@@ -25,11 +25,11 @@ namespace BriroFen.Common.Wpf.CustomControls.RemoteDirectoryPickerControl
         public void Start()
         {
             server.ListenForRequest<List<DirectoryModel>>(
-                    "RemoteDirectoryPickerConfig.GetFixedLogicalDrives",
+                    RemoteDirectoryPickerConfig.GetFixedLogicalDrives,
                     GetFixedLogicalDrives);
 
             server.ListenForRequest<string, List<DirectoryModel>>(
-                    "RemoteDirectoryPickerConfig.GetSubFolders",
+                    RemoteDirectoryPickerConfig.GetSubFolders,
                     GetSubFolders);
         }
 
