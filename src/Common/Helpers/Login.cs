@@ -81,10 +81,10 @@ namespace Common.Helpers
 
                 NetworkCredential networkCredential = VideoOS.Platform.Login.Util.BuildNetworkCredential(server, userName, password, authType);
 
-                CredentialCache cc = new CredentialCache();
-                cc.Add(server, authType, networkCredential);
+                CredentialCache cache = new CredentialCache();
+                cache.Add(server, authType, networkCredential);
 
-                VideoOS.Platform.SDK.Environment.AddServer(false, server, cc, true);
+                VideoOS.Platform.SDK.Environment.AddServer(false, server, cache, true);
                 VideoOS.Platform.SDK.Environment.Login(server, true);
                 if (VideoOS.Platform.SDK.Environment.IsLoggedIn(server))
                 {

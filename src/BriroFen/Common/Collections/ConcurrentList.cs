@@ -127,9 +127,9 @@ namespace BriroFen.Common.Collections
             {
                 if (ValidateInputForSwap(firstIndex, secondIndex))
                 {
-                    T onlyTemp = list[firstIndex];
+                    T temp = list[firstIndex];
                     list[firstIndex] = list[secondIndex];
-                    list[secondIndex] = onlyTemp;
+                    list[secondIndex] = temp;
                 }
             }
         }

@@ -36,14 +36,14 @@ namespace BriroFen.Common.Helpers
                 return string.Empty;
             }
 
-            string Result = resourceManager.GetString(Text);
+            string result = resourceManager.GetString(Text);
 
-            if (Result == null)
+            if (result == null)
             {
-                Result = Text;
+                result = Text;
             }
 
-            return Result;
+            return result;
         }
     }
 }

@@ -90,9 +90,9 @@ namespace BriroFen.Common.Utils
             if (nextDateTime <= now)
                 nextDateTime = nextDateTime.AddDays(1);
 
-            var nextExectutionTime = new TimeSpan(nextDateTime.Ticks - now.Ticks);
-            Logger.Log($"Next execution time after {nextExectutionTime}");
-            return nextExectutionTime;
+            var nextExecutionTime = new TimeSpan(nextDateTime.Ticks - now.Ticks);
+            Logger.Log($"Next execution time after {nextExecutionTime}");
+            return nextExecutionTime;
         }
 
         #region Disposing

@@ -113,7 +113,7 @@ namespace Common.Communication.TwoWayCommunication {
                 return null;
             }
 
-            Response<T> failedResponse = null;
+            Response<T> result = null;
 
             // Replies are expected as InternalMessage wrapping a Response<T>, the same shape
             // SendMessage serializes.
@@ -122,29 +122,29 @@ namespace Common.Communication.TwoWayCommunication {
             if (response == null) {
                 var errorMessage = $"Cannot read the message: {message.Data}";
                 Logger.LogError(errorMessage);
-                failedResponse = new Response<T>() { ErrorMessage = errorMessage, Status = ResponseStatuses.BadRequest };
+                result = new Response<T>() { ErrorMessage = errorMessage, Status = ResponseStatuses.BadRequest };
                 // This object goes back to the messaging layer, not to the waiting request.
-                return failedResponse;
+                return result;
             }
 
             if (!requestResults.ContainsKey(response.RequestFilter)) {
                 var errorMessage = $"Trying to handle unknown request with filter: {response.RequestFilter}";
                     Logger.Log(errorMessage);
-                failedResponse = new Response<T>() { ErrorMessage = errorMessage, Status = ResponseStatuses.BadRequest };
+                result = new Response<T>() { ErrorMessage = errorMessage, Status = ResponseStatuses.BadRequest };
             }
 
             // Precedence: the unknown-filter error wins. Otherwise the sender's Response is used.
             // If that is null, a NoResponse error is built.
-            if (failedResponse == null) {
-                failedResponse = response.Data;
+            if (result == null) {
+                result = response.Data;
             }
 
-            if (failedResponse == null) {
+            if (result == null) {
                 Logger.LogError($"Cannot understand the response: {response.Data}");
-                failedResponse = new Response<T>() { Status = ResponseStatuses.NoResponse, ErrorMessage = $"Cannot understand the response: {response.Data}" };
+                result = new Response<T>() { Status = ResponseStatuses.NoResponse, ErrorMessage = $"Cannot understand the response: {response.Data}" };
             }
 
-            requestResults[response.RequestFilter] = failedResponse;
+            requestResults[response.RequestFilter] = result;
             // The outcome is delivered through requestResults, so the messaging layer gets null
             // here.
             return null;

@@ -127,7 +127,7 @@ namespace Common.Communication.TwoWayCommunication {
         protected async Task<bool> SendMessage<T>(string filterString, InternalMessage<T> message) {
             // True means only that TransmitMessage was called, not that anyone received the
             // message. False means no connection after waiting.
-            bool messageSentSuccessfuly = false;
+            bool messageSentSuccessfully = false;
 
             await EnsureCommunicationChannelsAreOpen();
 
@@ -139,10 +139,10 @@ namespace Common.Communication.TwoWayCommunication {
                 // broadcast message
                 CommunicationService.TransmitMessage(sentMessage, null, null, null);
 
-                messageSentSuccessfuly = true;
+                messageSentSuccessfully = true;
             }
 
-            return messageSentSuccessfuly;
+            return messageSentSuccessfully;
         }
 
         /// <summary>

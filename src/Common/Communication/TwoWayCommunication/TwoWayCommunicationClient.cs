@@ -119,7 +119,7 @@ namespace Common.Communication.TwoWayCommunication {
             } finally {
                 // Timeouts are only detected here. A request whose reply never comes is timed out
                 // only when some later response arrives on this client.
-                ClearFinishedOrTimeoutedRequests<TResult>();
+                ClearFinishedOrTimedOutRequests<TResult>();
             }
 
             return null;
@@ -128,7 +128,7 @@ namespace Common.Communication.TwoWayCommunication {
         /// <summary>
         /// Clears the completed requests.
         /// </summary>
-        private void ClearFinishedOrTimeoutedRequests<T>() {
+        private void ClearFinishedOrTimedOutRequests<T>() {
             // Keys are collected during the scan and removed afterwards.
             List<string> itemsForRemoval = new List<string>();
 

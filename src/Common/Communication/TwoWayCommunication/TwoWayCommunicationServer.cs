@@ -57,8 +57,8 @@ namespace Common.Communication.TwoWayCommunication
             // here and registration quietly does not happen.
             try 
             {
-                var receiverToken = new MessageReceiver(RequestHandler<object, TResult>);
-                var token = await RegisterAsync(receiverToken, requestFilter, false);
+                var messageReceiver = new MessageReceiver(RequestHandler<object, TResult>);
+                var token = await RegisterAsync(messageReceiver, requestFilter, false);
                 // The lock keeps this insert from interleaving with StopListening,
                 // StopListeningAll and ReinitializeHandlers, which all take the same lock.
                 lock (registeredHandlers)
@@ -66,7 +66,7 @@ namespace Common.Communication.TwoWayCommunication
                     // TryAdd leaves an existing entry in place, so a second registration for the
                     // same filter does not replace the first handler, and its receiver is
                     // unregistered again.
-                    if (!registeredHandlers.TryAdd(requestFilter, new ResponseHandler<object, TResult>(token, handler, receiverToken)))
+                    if (!registeredHandlers.TryAdd(requestFilter, new ResponseHandler<object, TResult>(token, handler, messageReceiver)))
                         UnRegister(token);
                 }
             }   catch (Exception e) {Logger.LogException(e); }
@@ -83,11 +83,11 @@ namespace Common.Communication.TwoWayCommunication
         {
             try 
             {
-                var receiverToken = new MessageReceiver(RequestHandler<T, TResult>);
-                var token = await RegisterAsync(receiverToken, requestFilter, false);
+                var messageReceiver = new MessageReceiver(RequestHandler<T, TResult>);
+                var token = await RegisterAsync(messageReceiver, requestFilter, false);
                 lock (registeredHandlers)
                 {
-                    if (!registeredHandlers.TryAdd(requestFilter, new ResponseHandler<T, TResult>(token, handler, receiverToken)))
+                    if (!registeredHandlers.TryAdd(requestFilter, new ResponseHandler<T, TResult>(token, handler, messageReceiver)))
                         UnRegister(token);
                 }
             }   catch (Exception e) {Logger.LogException(e); }
@@ -104,11 +104,11 @@ namespace Common.Communication.TwoWayCommunication
         {
             try 
             {
-                var receiverToken = new MessageReceiver(RequestHandler<T>);
-                var token = await RegisterAsync(receiverToken, requestFilter, false);
+                var messageReceiver = new MessageReceiver(RequestHandler<T>);
+                var token = await RegisterAsync(messageReceiver, requestFilter, false);
                 lock (registeredHandlers)
                 {
-                    if (!registeredHandlers.TryAdd(requestFilter, new ResponseHandler<T>(token, handler, receiverToken)))
+                    if (!registeredHandlers.TryAdd(requestFilter, new ResponseHandler<T>(token, handler, messageReceiver)))
                         UnRegister(token);
                 }
             }   catch (Exception e) {Logger.LogException(e); }
@@ -123,13 +123,13 @@ namespace Common.Communication.TwoWayCommunication
         {
             try 
             {
-                var receiverToken = new MessageReceiver(RequestHandler<object>);
-                // The receiver registered here is a second instance, not receiverToken;
-                // ReinitializeHandlers later re-registers the stored receiverToken.
+                var messageReceiver = new MessageReceiver(RequestHandler<object>);
+                // The receiver registered here is a second instance, not messageReceiver;
+                // ReinitializeHandlers later re-registers the stored messageReceiver.
                 var token = await RegisterAsync(new MessageReceiver(RequestHandler<object>), requestFilter, false);
                 lock (registeredHandlers)
                 {
-                    if (!registeredHandlers.TryAdd(requestFilter, new ResponseHandler<object>(token, handler, receiverToken)))
+                    if (!registeredHandlers.TryAdd(requestFilter, new ResponseHandler<object>(token, handler, messageReceiver)))
                         UnRegister(token);
                 }
             }   catch (Exception e) {Logger.LogException(e);}

@@ -110,11 +110,11 @@ namespace Common.Logging.LogWriters
             if (configurationLoaded)
             {
                 OnLoggerConfigurationChanged();
-                WriteLoggerConfigrationChanges(oldConfig, LoggerConfiguration);
+                WriteLoggerConfigurationChanges(oldConfig, LoggerConfiguration);
             }
         }
 
-        private void WriteLoggerConfigrationChanges(LoggerConfiguration oldConfig, LoggerConfiguration newConfig)
+        private void WriteLoggerConfigurationChanges(LoggerConfiguration oldConfig, LoggerConfiguration newConfig)
         {
             var oldManagementPluginLogLevel = oldConfig.ManagementClientPlugin.LogLevel;
             var newManagementPluginLogLevel = newConfig.ManagementClientPlugin.LogLevel;

@@ -9,7 +9,7 @@ namespace Common.Logging.LogWriters
     {
         private readonly FileWriter fileWriter;
         private readonly MipWriter mipWriter;
-        private Action<LogEntryModel> WriteLogEntry;
+        private Action<LogEntryModel> writeLogEntry;
 
         public MipOrFileWriter(string loggerName, MipEnvironmentType environmentType = MipEnvironmentType.Default) : base(loggerName)
         {
@@ -34,12 +34,12 @@ namespace Common.Logging.LogWriters
 
         public override void Write(LogEntryModel logEntryModel)
         {
-            WriteLogEntry(logEntryModel);
+            writeLogEntry(logEntryModel);
         }
 
         private void SetWriter(Action<LogEntryModel> action)
         {
-            WriteLogEntry = action;
+            writeLogEntry = action;
         }
     }
 }

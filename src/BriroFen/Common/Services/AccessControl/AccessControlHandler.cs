@@ -37,13 +37,13 @@ namespace BriroFen.Common.Services.AccessControl
         {
             // Messages whose Data is not a List<BaseEvent> are ignored. OfType drops every other
             // kind of event in the list.
-            var evnts = message.Data as System.Collections.Generic.List<BaseEvent>;
+            var events = message.Data as System.Collections.Generic.List<BaseEvent>;
 
-            if (evnts != null)
+            if (events != null)
             {
                 // The filtered events are copied to a list before any handler runs.
-                var acEvnts = evnts.OfType<AccessControlEvent>().ToList();
-                foreach (var accessControlEvent in acEvnts)
+                var accessControlEvents = events.OfType<AccessControlEvent>().ToList();
+                foreach (var accessControlEvent in accessControlEvents)
                 {
                     OnAccessControlEventReceived?.Invoke("AccessControlHandler", accessControlEvent);
                 }

@@ -65,16 +65,16 @@ namespace BriroFen.Common.Services.Scheduler
         /// </summary>
         public static int GetDifferenceInMinutes(DateTimeOfWeek from, DateTimeOfWeek to)
         {
-            int resultMiutes;
+            int resultMinutes;
             int diffToHour;
             if (from.Minute <= to.Minute)
             {
-                resultMiutes = to.Minute - from.Minute;
+                resultMinutes = to.Minute - from.Minute;
                 diffToHour = 0;
             }
             else
             {
-                resultMiutes = to.Minute + 60 - from.Minute;
+                resultMinutes = to.Minute + 60 - from.Minute;
                 diffToHour = 1;
             }
 
@@ -92,7 +92,7 @@ namespace BriroFen.Common.Services.Scheduler
             }
 
             int resultDay = ((int)to.DayOfTheWeek - diffToDay) - (int)from.DayOfTheWeek;
-            return resultDay * 24 * 60 + resultHour * 60 + resultMiutes;
+            return resultDay * 24 * 60 + resultHour * 60 + resultMinutes;
         }
     }
 }

@@ -12,7 +12,7 @@ namespace Common.Wpf.CustomControls.DatabaseSettings
     public class DatabaseSettingsService
     {
         private TwoWayCommunicationServer server;
-        private readonly List<string> sysTables = new List<string>() { "master", "model", "msdb", "tempdb" };
+        private readonly List<string> systemDatabases = new List<string>() { "master", "model", "msdb", "tempdb" };
 
         public DatabaseSettingsService()
         {
@@ -67,7 +67,7 @@ namespace Common.Wpf.CustomControls.DatabaseSettings
                 foreach (DataRow dataRow in dataTable.Rows)
                 {
                     string databaseName = dataRow[0].ToString();
-                    if (!sysTables.Contains(databaseName) && ShouldDatabaseBeIncluded(databaseName))
+                    if (!systemDatabases.Contains(databaseName) && ShouldDatabaseBeIncluded(databaseName))
                     {
                         model.AvailableDatabases.Add(databaseName);
                     }
@@ -95,22 +95,22 @@ namespace Common.Wpf.CustomControls.DatabaseSettings
 
             internal static string Encrypt(string plainTextString)
             {
-                Crypto _crypto = new Crypto(new CryptoModel()
+                Crypto crypto = new Crypto(new CryptoModel()
                 {
                     Key = CryptoKey,
                     Vector= CryptoVector
                 });
-                return _crypto.EncryptString(plainTextString);
+                return crypto.EncryptString(plainTextString);
             }
 
-            internal static string Decrypt(string plainTextString)
+            internal static string Decrypt(string cipherText)
             {
-                Crypto _crypto = new Crypto(new CryptoModel()
+                Crypto crypto = new Crypto(new CryptoModel()
                 {
                     Key = CryptoKey,
                     Vector = CryptoVector
                 });
-                return _crypto.UncryptString(plainTextString);
+                return crypto.UncryptString(cipherText);
             }
         }
     }

@@ -62,8 +62,8 @@ namespace BriroFen.Common.Wpf.CustomControls.ItemPicker.ViewModels.Helpers
             try
             {
                 var fqid = VideoOSUtil.FQIDFactory.Create(objId, kind);
-                var itemGroup = (K)Activator.CreateInstance(typeof(K), fqid);
-                return (T)Activator.CreateInstance(typeof(T), itemGroup);
+                var configurationItem = (K)Activator.CreateInstance(typeof(K), fqid);
+                return (T)Activator.CreateInstance(typeof(T), configurationItem);
             }
             catch
             {
@@ -84,8 +84,8 @@ namespace BriroFen.Common.Wpf.CustomControls.ItemPicker.ViewModels.Helpers
                 //warning! the majority of viewgroup objects returned will be public viewgroup objects
                 //warning! this method does not remove default viewgroups from the generated object tree
                 var fqidText = $"{path}[{objId}]";
-                var itemGroup = (K)Activator.CreateInstance(typeof(K), EnvironmentManager.Instance.MasterSite.ServerId, fqidText);
-                return (T)Activator.CreateInstance(typeof(T), itemGroup);
+                var configurationItem = (K)Activator.CreateInstance(typeof(K), EnvironmentManager.Instance.MasterSite.ServerId, fqidText);
+                return (T)Activator.CreateInstance(typeof(T), configurationItem);
             }
             catch
             {

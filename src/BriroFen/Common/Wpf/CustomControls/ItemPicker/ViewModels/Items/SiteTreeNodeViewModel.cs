@@ -56,8 +56,8 @@ namespace BriroFen.Common.Wpf.CustomControls.ItemPicker.ViewModels.Items
             // id. A site without its own settings reuses the master site's network credential.
             if (LoginSettingsCache.GetLoginSettings(root.FQID.ServerId) == null)
             {
-                NetworkCredential mdaNetworkCredential = LoginSettingsCache.GetLoginSettings(EnvironmentManager.Instance.MasterSite.ServerId).NetworkCredential;
-                LoginSettingsCache.AddLoginSettings(new LoginSettings(root.FQID.ServerId.Uri, mdaNetworkCredential, root.FQID.ObjectId, root.Name));
+                NetworkCredential masterSiteNetworkCredential = LoginSettingsCache.GetLoginSettings(EnvironmentManager.Instance.MasterSite.ServerId).NetworkCredential;
+                LoginSettingsCache.AddLoginSettings(new LoginSettings(root.FQID.ServerId.Uri, masterSiteNetworkCredential, root.FQID.ObjectId, root.Name));
             }
 
             // Any failure while connecting or listing is logged and swallowed, so the node stays
