@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using VideoOS.ConfigurationAPI;
 using VideoOS.Platform;
-using BriroFen.Common.Helpers.VideoOS;
 
 namespace BriroFen.Common.Helpers.VideoOS
 {

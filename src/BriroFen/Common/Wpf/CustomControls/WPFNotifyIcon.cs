@@ -1,4 +1,5 @@
 using BriroFen.Common.Wpf.CustomControls.Helpers;
+using BriroFen.Common.Wpf.CustomControls.WpfNotifyIconControl;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -41,7 +42,7 @@ namespace BriroFen.Common.Wpf.CustomControls
 
         private string currentStatePopupMessage;
 
-        private Dictionary<string, BriroFen.Common.Wpf.CustomControls.WpfNotifyIconControl.CustomWindowsService> availableServices = new Dictionary<string, BriroFen.Common.Wpf.CustomControls.WpfNotifyIconControl.CustomWindowsService>();
+        private Dictionary<string, CustomWindowsService> availableServices = new Dictionary<string, CustomWindowsService>();
 
         private readonly NotifyIconPopup popup = new NotifyIconPopup();
 
@@ -58,7 +59,7 @@ namespace BriroFen.Common.Wpf.CustomControls
             private set
             {
                 state = value;
-                SetIconBaseOnState(state);
+                SetIconBasedOnState(state);
             }
         }
 
@@ -69,7 +70,7 @@ namespace BriroFen.Common.Wpf.CustomControls
                 if (string.IsNullOrWhiteSpace(currentStatePopupMessage))
                 {
                     StringBuilder returnString = new StringBuilder();
-                    foreach (BriroFen.Common.Wpf.CustomControls.WpfNotifyIconControl.CustomWindowsService service in availableServices.Values)
+                    foreach (CustomWindowsService service in availableServices.Values)
                     {
                         returnString.AppendLine("Service " + service.DisplayName + ": " + service.Status);
                     }
@@ -113,7 +114,7 @@ namespace BriroFen.Common.Wpf.CustomControls
             notifyIcon.DoubleClick += NotifyIcon_DoubleClick;
             notifyIcon.MouseMove += NotifyIcon_MouseMove;
 
-            SetIconBaseOnState(CurrentState);
+            SetIconBasedOnState(CurrentState);
 
             notifyIcon.Visible = true;
 
@@ -128,7 +129,7 @@ namespace BriroFen.Common.Wpf.CustomControls
         {
             popup.IsOpen = false;
 
-            foreach (BriroFen.Common.Wpf.CustomControls.WpfNotifyIconControl.CustomWindowsService service in availableServices.Values)
+            foreach (CustomWindowsService service in availableServices.Values)
             {
                 service.ServiceStateChanged -= CustomWindowsService_ServiceStateChanged;
                 service.Dispose();
@@ -208,7 +209,7 @@ namespace BriroFen.Common.Wpf.CustomControls
             if (availableServices.ContainsKey(serviceName))
                 return;
 
-            BriroFen.Common.Wpf.CustomControls.WpfNotifyIconControl.CustomWindowsService service = new BriroFen.Common.Wpf.CustomControls.WpfNotifyIconControl.CustomWindowsService(serviceName);
+            CustomWindowsService service = new CustomWindowsService(serviceName);
             service.ServiceStateChanged += CustomWindowsService_ServiceStateChanged;
             availableServices.Add(serviceName, service);
         }
@@ -355,7 +356,7 @@ namespace BriroFen.Common.Wpf.CustomControls
         {
             bool isRunning = 0 < availableServices.Count;
 
-            foreach (BriroFen.Common.Wpf.CustomControls.WpfNotifyIconControl.CustomWindowsService service in availableServices.Values)
+            foreach (CustomWindowsService service in availableServices.Values)
             {
                 if (service.Status != ServiceControllerStatus.Running.ToString())
                 {
@@ -445,7 +446,7 @@ namespace BriroFen.Common.Wpf.CustomControls
 
         #region Helpers
 
-        private void SetIconBaseOnState(NotifyIconState state)
+        private void SetIconBasedOnState(NotifyIconState state)
         {
             using (Stream stream = GetIconStream(state))
             {
