@@ -92,7 +92,6 @@ namespace Common.Logging.Loggers
 
         private bool LogDebugMessagesInCurrentEnvironment()
         {
-            var shouldLogDebugMessage = false;
             if (loggerConfiguration != null)
             {
                 switch (loggerConfiguration.CurrentEnvironmentType)
@@ -113,7 +112,7 @@ namespace Common.Logging.Loggers
                         break;
                 }
             }
-            return shouldLogDebugMessage;
+            return false;
         }
 
         #region Disposable
